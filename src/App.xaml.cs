@@ -7,7 +7,6 @@ using System;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
-using System.Windows.Threading;
 
 namespace Ring_Toss
 {

@@ -97,11 +97,11 @@ namespace Ring_Toss
         {
             try
             {
-                // Reading Result rethrows the download error, which is the only reason the value
-                // is read.
+                // Reading Result rethrows the download error inside a TargetInvocationException,
+                // which is the only reason the value is read.
                 string jsonString = e.Result;
             }
-            catch (System.Net.WebException exception)
+            catch (System.Reflection.TargetInvocationException exception)
             {
                 exception.ToString();
                 MessageBoxButton buttons = MessageBoxButton.OK;
