@@ -120,6 +120,8 @@ namespace Ring_Toss
             tossed = true;
             ringFlying = false;
             scoreSaved = false;
+            savedOffline = false;
+            exiting = false;
             score = 0;
             ringToHand = false;
             playing = false;
@@ -529,9 +531,9 @@ namespace Ring_Toss
             {
                 foreach (TouchLocation touch in tc)
                 {
-                    // Compares from.X with touch Y, not from.Y; this is how the condition is
-                    // evaluated now.
-                    if (touch.Id == touchID && touchThrowLength < 15 && from.X - touch.Position.Y < 100)
+                    // The throw follows less than 100 px of the drag, so over more than 5 samples
+                    // the ring moves under 17 px a frame, less than a target's hit area is high.
+                    if (touch.Id == touchID && touchThrowLength < 15 && from.Y - touch.Position.Y < 100)
                     {
                         touchThrowLength++;
                         to = touch.Position;

@@ -56,6 +56,57 @@ namespace RingToss.Tests
             return output.ToString();
         }
 
+        // A straight push up from the ring in hand, six samples 10 px apart: the ring flies 10 px a frame.
+        private const string Up = "touch 290,740 290,730 290,720 290,710 290,700 290,690 290,680";
+        // A push up and far to the right: the ring leaves the screen and scores nothing.
+        private const string Away = "touch 290,740 330,730 370,720 410,710 450,700 490,690 530,680";
+
+        public static int Score(string screen)
+        {
+            return int.Parse(Regex.Match(screen, @"text \S+ Score: (\d+)").Groups[1].Value);
+        }
+
+        // The targets on the screen: where each stands, and its points.
+        public static IEnumerable<(int X, int Points)> Targets(string screen)
+        {
+            return Regex.Matches(screen, @"sprite Target (-?\d+),\S+\ntext \S+ (\d+)")
+                .Select(m => (int.Parse(m.Groups[1].Value) + 40, int.Parse(m.Groups[2].Value)));
+        }
+
+        // On the game page: taps to begin once the short delay has passed.
+        public string Begin()
+        {
+            return Do("wait 25", "touch 240,400", "wait 2");
+        }
+
+        // Waits for a target worth minPoints or more and throws the ring in hand so that it lands there:
+        // the ring reaches the targets 56 frames after the push begins, when a target that stood at
+        // 402 has moved 2 px a frame to 290, above the hand.
+        public string Land(int minPoints)
+        {
+            string screen = Do();
+            var target = Targets(screen).FirstOrDefault(t => t.X >= 384 && t.Points >= minPoints);
+            if (target.X == 0)
+            {
+                Do("wait 30");
+                return Land(minPoints);
+            }
+            int score = Score(screen);
+            screen = Do("wait " + Math.Max(0, (target.X - 402) / 2), Up, "wait 56");
+            Assert.Equal(score + target.Points, Score(screen));
+            return screen;
+        }
+
+        // A round on the game page: lands rings until the score reaches goal, then throws the others
+        // away; returns the score that the game-over note shows.
+        public int Round(int goal)
+        {
+            string screen = Begin();
+            while (Score(screen) < goal) screen = Land(goal >= 100 ? 50 : 10);
+            while (!screen.Contains("Replay?")) screen = Do(Away, "wait 8");
+            return int.Parse(Regex.Match(screen, @"Your Score:\ntext \S+ (\d+)").Groups[1].Value);
+        }
+
         // The file of that name in the app's isolated storage.
         public string Stored(string name)
         {
