@@ -23,11 +23,12 @@ namespace RingToss.Tests
         // All that the phone printed.
         public readonly StringBuilder Transcript = new StringBuilder();
 
-        public Phone()
+        public Phone(GameServer server = null)
         {
             var start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true };
             start.ArgumentList.Add(Built("Phone"));
             foreach (string name in new[] { "http_proxy", "HTTP_PROXY", "no_proxy", "NO_PROXY", "all_proxy", "ALL_PROXY" }) start.Environment.Remove(name);
+            if (server != null) start.Environment["http_proxy"] = "http://127.0.0.1:" + server.Port;
             start.Environment["XDG_DATA_HOME"] = storage;
             process = Process.Start(start);
         }
@@ -124,6 +125,49 @@ namespace RingToss.Tests
             }
             if (!process.WaitForExit(10000)) process.Kill();
             Directory.Delete(storage, true);
+        }
+    }
+
+    // The game server stand-in (stubs/GameServer) on a free loopback port.
+    public sealed class GameServer : IDisposable
+    {
+        private readonly Process process;
+        public readonly int Port;
+
+        public GameServer()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            Port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            var start = new ProcessStartInfo("dotnet", new[] { Phone.Built("GameServer"), "--urls", "http://127.0.0.1:" + Port });
+            start.Environment["Logging__LogLevel__Default"] = "Warning";
+            process = Process.Start(start);
+            for (int tries = 0; ; tries++)
+            {
+                try
+                {
+                    new TcpClient("127.0.0.1", Port).Dispose();
+                    return;
+                }
+                catch (SocketException) when (tries < 100)
+                {
+                    Thread.Sleep(100);
+                }
+            }
+        }
+
+        // Asks the server directly, as another player's device would.
+        public string Get(string pathAndQuery)
+        {
+            using var client = new HttpClient();
+            return client.GetStringAsync("http://127.0.0.1:" + Port + "/" + pathAndQuery).Result;
+        }
+
+        public void Dispose()
+        {
+            process.Kill();
+            process.WaitForExit();
         }
     }
 }
