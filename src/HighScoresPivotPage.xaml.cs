@@ -101,7 +101,7 @@ namespace Ring_Toss
 
                     foreach (Score s in offlinehighscores)
                     {
-                        if (points.Value.CompareTo(s.Points)==0|| points.Value.CompareTo(s.Points)==1)
+                        if (int.Parse(points.Value).CompareTo(int.Parse(s.Points))==0|| int.Parse(points.Value).CompareTo(int.Parse(s.Points))==1)
                         { 
                             break;
                         }
@@ -109,7 +109,10 @@ namespace Ring_Toss
                     }
 
                     if(count < 20)
-                    {offlinehighscores.Insert(count, new Score(0, "", points.Value, date.Value)); }
+                    {
+                        offlinehighscores.Insert(count, new Score(0, "", points.Value, date.Value));
+                        if (offlinehighscores.Count > 20) { offlinehighscores.RemoveAt(20); }
+                    }
                 }
 
             }

@@ -51,13 +51,16 @@ namespace Ring_Toss
                 sr.Close();
                 scoreFile.Close();
             }
-            if (!storage.FileExists("OfflineScores.xml"))
+            foreach (string xmlFile in new[] { "OfflineScores.xml", "RingColours.xml" })
             {
-                //load from project
-                XDocument xDocument = XDocument.Load("OfflineScores.xml");
-                IsolatedStorageFileStream scoreFile = storage.CreateFile("OfflineScores.xml");
-                xDocument.Save(scoreFile);
-                scoreFile.Close();
+                if (!storage.FileExists(xmlFile))
+                {
+                    //load from project
+                    XDocument xDocument = XDocument.Load(xmlFile);
+                    IsolatedStorageFileStream scoreFile = storage.CreateFile(xmlFile);
+                    xDocument.Save(scoreFile);
+                    scoreFile.Close();
+                }
             }
         }
 

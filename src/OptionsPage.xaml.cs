@@ -18,6 +18,7 @@ namespace Ring_Toss
         public OptionsPage()
         {
             InitializeComponent();
+            loadRingColours();
         }
 
         private void listBox1_SelectionChanged
