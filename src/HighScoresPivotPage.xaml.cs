@@ -101,7 +101,7 @@ namespace Ring_Toss
 
                     foreach (Score s in offlinehighscores)
                     {
-                        if (int.Parse(points.Value).CompareTo(int.Parse(s.Points))==0|| int.Parse(points.Value).CompareTo(int.Parse(s.Points))==1)
+                        if (int.Parse(points.Value) >= int.Parse(s.Points))
                         { 
                             break;
                         }

@@ -70,7 +70,7 @@ namespace RingToss.Tests
         [Fact]
         public void TheSendScorePageSaysWhenTheServerHasGoneAway()
         {
-            var server = new GameServer();
+            using var server = new GameServer();
             using var phone = new Phone(server);
             phone.Do("wait 30", "tap playButton");
             phone.Round(100);
