@@ -108,7 +108,7 @@ namespace Phone
             }
             catch (Exception exception)
             {
-                if (Application.Current != null && Application.Current.Unhandled(exception)) return;
+                if (Application.Current != null && Application.Current.Unhandled()) return;
                 Console.WriteLine("Unhandled exception, the app closes: " + exception);
                 Environment.Exit(1);
             }

@@ -209,18 +209,18 @@ namespace Microsoft.Xna.Framework.Content
 {
     public class ContentManager
     {
+        private readonly string rootDirectory;
+
         public ContentManager(IServiceProvider serviceProvider, string rootDirectory)
         {
-            RootDirectory = rootDirectory;
+            this.rootDirectory = rootDirectory;
         }
 
-        public string RootDirectory { get; set; }
-
-        // Loads RootDirectory/NAME.* (backslashes taken as separators): a texture from its image,
+        // Loads rootDirectory/NAME.* (backslashes taken as separators): a texture from its image,
         // a font from the Size of its .spritefont file.
         public T Load<T>(string assetName)
         {
-            string path = Path.Combine(RootDirectory, assetName.Replace('\\', '/'));
+            string path = Path.Combine(rootDirectory, assetName.Replace('\\', '/'));
             string folder = Path.GetDirectoryName(path);
             string file = Directory.Exists(folder) ? Directory.GetFiles(folder, Path.GetFileName(path) + ".*").FirstOrDefault() : null;
             if (file == null) throw new ContentLoadException("Error loading \"" + assetName + "\". File not found.");

@@ -28,9 +28,9 @@ namespace System.Windows
             XamlLoader.Load(component, XamlLoader.Read(component.GetType().Assembly, file));
         }
 
-        internal bool Unhandled(Exception exception)
+        internal bool Unhandled()
         {
-            var e = new ApplicationUnhandledExceptionEventArgs(exception, false);
+            var e = new ApplicationUnhandledExceptionEventArgs();
             UnhandledException?.Invoke(this, e);
             return e.Handled;
         }
@@ -38,13 +38,6 @@ namespace System.Windows
 
     public class ApplicationUnhandledExceptionEventArgs : EventArgs
     {
-        public ApplicationUnhandledExceptionEventArgs(Exception ex, bool handled)
-        {
-            ExceptionObject = ex;
-            Handled = handled;
-        }
-
-        public Exception ExceptionObject { get; set; }
         public bool Handled { get; set; }
     }
 
@@ -137,11 +130,11 @@ namespace System.Windows.Media
 
     public class SolidColorBrush : Brush
     {
+        internal readonly Color Color;
+
         public SolidColorBrush(Color color)
         {
             Color = color;
         }
-
-        public Color Color { get; set; }
     }
 }
