@@ -18,14 +18,14 @@ namespace RingToss.Tests
             screen = phone.Land(10);
             int score = Phone.Score(screen);
             int firstTarget = Phone.Targets(screen).First().X;
-            screen = phone.Do("touch 290,740 330,730 370,720 410,710 450,700 490,690 530,680", "wait 8");
+            screen = phone.Do(Phone.Away, "wait 8");
             Assert.Equal(score, Phone.Score(screen));
             Assert.Equal(firstTarget - 30, Phone.Targets(screen).First().X);
             Assert.Contains(InHand, screen);
             for (int ring = 3; ring <= 10; ring++)
             {
                 Assert.DoesNotContain("Replay?", screen);
-                screen = phone.Do("touch 290,740 330,730 370,720 410,710 450,700 490,690 530,680", "wait 8");
+                screen = phone.Do(Phone.Away, "wait 8");
             }
             Assert.Contains("sprite Note 0,376,222,322\ntext 40,520 Your Score:\n", screen);
             Assert.Contains(" " + score + "\ntext 60,600 High Score:\n", screen);

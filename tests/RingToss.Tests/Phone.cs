@@ -60,7 +60,7 @@ namespace RingToss.Tests
         // A straight push up from the ring in hand, six samples 10 px apart: the ring flies 10 px a frame.
         private const string Up = "touch 290,740 290,730 290,720 290,710 290,700 290,690 290,680";
         // A push up and far to the right: the ring leaves the screen and scores nothing.
-        private const string Away = "touch 290,740 330,730 370,720 410,710 450,700 490,690 530,680";
+        public const string Away = "touch 290,740 330,730 370,720 410,710 450,700 490,690 530,680";
 
         public static int Score(string screen)
         {
