@@ -9,18 +9,12 @@ using Microsoft.Xna.Framework.Graphics;
 
 namespace Microsoft.Xna.Framework
 {
+    // No pixels, so a colour is never read.
     public struct Color
     {
-        private readonly uint packedValue;
-
-        private Color(uint packedValue)
-        {
-            this.packedValue = packedValue;
-        }
-
-        public static Color White => new Color(0xFFFFFFFF);
-        public static Color Black => new Color(0xFF000000);
-        public static Color Green => new Color(0xFF008000);
+        public static Color White => new Color();
+        public static Color Black => new Color();
+        public static Color Green => new Color();
     }
 
     public struct Rectangle

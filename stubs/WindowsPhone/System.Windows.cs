@@ -97,7 +97,7 @@ namespace System.Windows.Interop
 
 namespace System.Windows.Input
 {
-    public enum Key { None, Enter }
+    public enum Key { Enter }
 
     public class KeyEventArgs : RoutedEventArgs
     {
@@ -112,16 +112,16 @@ namespace System.Windows.Input
 
 namespace System.Windows.Media
 {
+    // No pixels, so a colour is never read.
     public struct Color
     {
-        internal uint Argb;
     }
 
     public static class Colors
     {
-        public static Color Green => new Color { Argb = 0xFF008000 };
-        public static Color Yellow => new Color { Argb = 0xFFFFFF00 };
-        public static Color Red => new Color { Argb = 0xFFFF0000 };
+        public static Color Green => new Color();
+        public static Color Yellow => new Color();
+        public static Color Red => new Color();
     }
 
     public class Brush
@@ -130,11 +130,8 @@ namespace System.Windows.Media
 
     public class SolidColorBrush : Brush
     {
-        internal readonly Color Color;
-
         public SolidColorBrush(Color color)
         {
-            Color = color;
         }
     }
 }
