@@ -92,8 +92,8 @@ namespace Ring_Toss
             foreach (var element in query)
             {
                 XElement points, date;
-                points = element.Elements().Where(element1 => element1.Name.LocalName == "points").FirstOrDefault();
-                date = element.Elements().Where(element2 => element2.Name.LocalName == "date").FirstOrDefault();
+                points = element.Elements().Where(child => child.Name.LocalName == "points").FirstOrDefault();
+                date = element.Elements().Where(child => child.Name.LocalName == "date").FirstOrDefault();
 
                 if (points != null && date != null)
                 {
@@ -146,9 +146,9 @@ namespace Ring_Toss
             foreach(var element in query)
             {
                 XElement name, points,date;
-                name = element.Elements().Where(element1 => element1.Name.LocalName == "name").FirstOrDefault();
-                points = element.Elements().Where(element2 => element2.Name.LocalName == "points").FirstOrDefault();
-                date = element.Elements().Where(element3 => element3.Name.LocalName == "date").FirstOrDefault();
+                name = element.Elements().Where(child => child.Name.LocalName == "name").FirstOrDefault();
+                points = element.Elements().Where(child => child.Name.LocalName == "points").FirstOrDefault();
+                date = element.Elements().Where(child => child.Name.LocalName == "date").FirstOrDefault();
                 if (name != null && points != null && date != null)
                 {
                     onlinehighscores.Add(new Score(count, name.Value, points.Value,date.Value));
