@@ -76,9 +76,8 @@ namespace Ring_Toss
         //load score information and organize it into an orderd Arraylist for presentation
         private void loadOfflineScores()
         {
-            IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication();
             XDocument doc;
-            using (IsolatedStorageFile appStorage = store)
+            using (IsolatedStorageFile appStorage = IsolatedStorageFile.GetUserStoreForApplication())
             {
 
                 using (IsolatedStorageFileStream isfs = new IsolatedStorageFileStream("OfflineScores.xml", FileMode.OpenOrCreate, appStorage))
@@ -87,7 +86,7 @@ namespace Ring_Toss
                 }
             }
 
-            var query = from element in doc.Element("Scores").Elements() where element.Name.LocalName == "score" select element into row select row;
+            var query = from element in doc.Element("Scores").Elements() where element.Name.LocalName == "score" select element;
 
             foreach (var element in query)
             {
@@ -141,7 +140,7 @@ namespace Ring_Toss
                 return;
             }
 
-            var query = from element in doc.Element("scores").Elements() where element.Name.LocalName == "score" select element into row select row;
+            var query = from element in doc.Element("scores").Elements() where element.Name.LocalName == "score" select element;
 
             foreach(var element in query)
             {
