@@ -102,7 +102,7 @@ namespace Ring_Toss
             {
                 // Reading Result rethrows the download error inside a TargetInvocationException,
                 // which is the only reason the value is read.
-                string jsonString = e.Result;
+                string result = e.Result;
             }
             catch (System.Reflection.TargetInvocationException exception)
             {
